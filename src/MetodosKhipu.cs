@@ -6,7 +6,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
 using System.Threading.Tasks;
-using VigiaKhipu.Config;
+using static VigiaKhipu.Config;
 
 namespace VigiaKhipu
 {
