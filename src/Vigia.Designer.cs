@@ -231,6 +231,7 @@ namespace VigiaKhipu
             // 
             // dgvConfSusc
             // 
+            this.dgvConfSusc.AllowUserToDeleteRows = false;
             this.dgvConfSusc.AllowUserToResizeColumns = false;
             this.dgvConfSusc.AllowUserToResizeRows = false;
             this.dgvConfSusc.BackgroundColor = System.Drawing.Color.White;
@@ -303,7 +304,6 @@ namespace VigiaKhipu
             this.dgvConfSuscDia.HeaderText = "Dia";
             this.dgvConfSuscDia.MinimumWidth = 6;
             this.dgvConfSuscDia.Name = "dgvConfSuscDia";
-            this.dgvConfSuscDia.ReadOnly = true;
             this.dgvConfSuscDia.Resizable = System.Windows.Forms.DataGridViewTriState.True;
             this.dgvConfSuscDia.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.Automatic;
             this.dgvConfSuscDia.Width = 48;
@@ -331,7 +331,6 @@ namespace VigiaKhipu
             this.dgvConfSuscOnDemant.HeaderText = "OnDemant";
             this.dgvConfSuscOnDemant.MinimumWidth = 6;
             this.dgvConfSuscOnDemant.Name = "dgvConfSuscOnDemant";
-            this.dgvConfSuscOnDemant.ReadOnly = true;
             this.dgvConfSuscOnDemant.Resizable = System.Windows.Forms.DataGridViewTriState.True;
             this.dgvConfSuscOnDemant.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.Automatic;
             this.dgvConfSuscOnDemant.Width = 83;
@@ -340,7 +339,6 @@ namespace VigiaKhipu
             // 
             this.dgvConfSuscHabilitado.HeaderText = "Habilitado";
             this.dgvConfSuscHabilitado.Name = "dgvConfSuscHabilitado";
-            this.dgvConfSuscHabilitado.ReadOnly = true;
             this.dgvConfSuscHabilitado.Resizable = System.Windows.Forms.DataGridViewTriState.True;
             this.dgvConfSuscHabilitado.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.Automatic;
             // 

@@ -532,9 +532,7 @@ namespace VigiaKhipu
                     dgvMetodos.DataSource = dgvMetodos.Items;
                 }
 
-                // The designer marks Dia, OnDemant and Habilitado read-only, and this reopens
-                // cells 0 to 10 in rows already present. Rows added later take the column setting
-                // again.
+                // Cells 0 to 10 of the rows already present are opened for editing.
                 for (int i = 0; i <= dgvConfSusc.Rows.Count - 1; i++) { dgvConfSusc.Rows[i].Cells[0].ReadOnly = false; dgvConfSusc.Rows[i].Cells[1].ReadOnly = false; dgvConfSusc.Rows[i].Cells[2].ReadOnly = false; dgvConfSusc.Rows[i].Cells[3].ReadOnly = false; dgvConfSusc.Rows[i].Cells[4].ReadOnly = false; dgvConfSusc.Rows[i].Cells[5].ReadOnly = false; dgvConfSusc.Rows[i].Cells[6].ReadOnly = false; dgvConfSusc.Rows[i].Cells[7].ReadOnly = false; dgvConfSusc.Rows[i].Cells[8].ReadOnly = false; dgvConfSusc.Rows[i].Cells[9].ReadOnly = false; dgvConfSusc.Rows[i].Cells[10].ReadOnly = false; }
 
 
