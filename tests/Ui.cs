@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -16,11 +17,28 @@ namespace VigiaKhipu.Tests
     /// </summary>
     static class Ui
     {
-        /// <summary>Runs the body on a new STA thread with the form the program creates.</summary>
+        // Mono's Windows Forms marshals to the first UI thread it saw, so every form of the tests
+        // lives on this one thread, which runs one test body at a time.
+        static readonly BlockingCollection<Action> trabajos = new BlockingCollection<Action>();
+        static readonly Thread hiloUi = IniciarHiloUi();
+
+        static Thread IniciarHiloUi()
+        {
+            Thread hilo = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                foreach (Action trabajo in trabajos.GetConsumingEnumerable()) trabajo();
+            }) { IsBackground = true };
+            hilo.SetApartmentState(ApartmentState.STA);
+            hilo.Start();
+            return hilo;
+        }
+
+        /// <summary>Runs the body on the UI thread with the form the program creates.</summary>
         public static void ConVigia(Action<Vigia> cuerpo)
         {
             Exception error = null;
-            Thread hilo = new Thread(() =>
+            Action trabajo = () =>
             {
                 Vigia vigia = new Vigia();
                 try
@@ -31,10 +49,19 @@ namespace VigiaKhipu.Tests
                 }
                 catch (Exception ex) { error = ex; }
                 finally { vigia.Dispose(); }
-            });
-            hilo.SetApartmentState(ApartmentState.STA);
-            hilo.Start();
-            Assert.True(hilo.Join(TimeSpan.FromMinutes(3)), "UI thread timed out");
+            };
+            if (Thread.CurrentThread == hiloUi)
+            {
+                trabajo();
+            }
+            else
+            {
+                using (ManualResetEventSlim hecho = new ManualResetEventSlim())
+                {
+                    trabajos.Add(() => { trabajo(); hecho.Set(); });
+                    Assert.True(hecho.Wait(TimeSpan.FromMinutes(3)), "UI thread timed out");
+                }
+            }
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
