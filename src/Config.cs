@@ -72,7 +72,8 @@ namespace VigiaKhipu
         }
 
         /// <summary>
-        /// Connection settings of the database, read once from the section "BaseDatos".
+        /// Connection settings of the database (section "BaseDatos") and of the movements web
+        /// service (section "Servicio"), read once.
         /// </summary>
         public static class ConfiguracionGlobal
         {
@@ -84,6 +85,9 @@ namespace VigiaKhipu
             public static string bd = ReadValue("BaseDatos", "bd");
 
             public static string usuario = ReadValue("BaseDatos", "usuario");
+
+            // Base address of the movements web service, such as "http://127.0.0.1:5080/api/".
+            public static string servicio = ReadValue("Servicio", "url");
         }
     }
 }

@@ -12,8 +12,8 @@ namespace VigiaKhipu
 {
     /// <summary>
     /// Each method looks up the account link for the given company and account, decrypts it, and
-    /// posts it with the account data to one endpoint of the movements service. Each returns a
-    /// string and is called synchronously, so the caller waits for the HTTP round trip.
+    /// posts it with the account data to one endpoint of the movements service. Each returns the
+    /// service's answer and is called synchronously, so the caller waits for the HTTP round trip.
     /// </summary>
     public class MetodosKhipu
     {
@@ -41,7 +41,7 @@ namespace VigiaKhipu
                     string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuBciBookedRangeTransactionsPersonal");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuBciBookedRangeTransactionsPersonal");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -72,7 +72,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -126,7 +126,7 @@ namespace VigiaKhipu
 
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuChileBookedRangeTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuChileBookedRangeTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -157,7 +157,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -186,7 +186,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuChilePendingCurrentDayBalances");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuChilePendingCurrentDayBalances");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -215,7 +215,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -242,7 +242,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuChilePendingCurrentTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuChilePendingCurrentTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -271,7 +271,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -322,7 +322,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuSantanderBookedRangeTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuSantanderBookedRangeTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -354,7 +354,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -381,7 +381,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuSantanderPendingCurrentBalances");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuSantanderPendingCurrentBalances");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -409,7 +409,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -436,7 +436,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuSantanderPendingCurrentTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuSantanderPendingCurrentTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -464,7 +464,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -491,7 +491,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuScotiabankPendingCurrentBalances");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuScotiabankPendingCurrentBalances");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -521,7 +521,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -549,7 +549,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuScotiabankPendingCurrentTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuScotiabankPendingCurrentTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -578,7 +578,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -625,7 +625,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuScotiabankBookedRangeTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuScotiabankBookedRangeTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -659,7 +659,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -687,7 +687,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuInternacionalPendingCurrentBalances");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuInternacionalPendingCurrentBalances");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -717,7 +717,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -744,7 +744,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuInternacionalPendingCurrentTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuInternacionalPendingCurrentTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -773,7 +773,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
@@ -821,7 +821,7 @@ namespace VigiaKhipu
                        
 
             // Url del servicio al que enviamos la consulta
-            var client = new RestClient("https://movimientos-api.example/api/KhipuInternacionalBookedRangeTransactions");
+            var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuInternacionalBookedRangeTransactions");
             var request = new RestRequest();
             request.Method = Method.POST;
 
@@ -852,7 +852,7 @@ namespace VigiaKhipu
             }
             else if (response.IsCompleted)
             {
-                return response.ToString();
+                return response.Result.Value.ToString();
             }
             else
             {
