@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts what VigiaKhipu needs on this machine: PostgreSQL, with the role and database named in
 # src/VigiaKhipu.ini (created and loaded from src/sql/khipu.sql on first use), and the stand-ins
-# of stubs/ in the background (their output in stubs/stubs.log). Run as root.
+# of stubs/ in the background (their output in stubs/sqlserver.log and stubs/movimientos.log).
+# Run as root.
 set -e
 cd "$(dirname "$0")/.."
 ini() { sed -n "/^\[BaseDatos\]/,/^\[/s/^$1=//p" src/VigiaKhipu.ini; }
@@ -18,8 +19,11 @@ if [ -z "$(as_postgres "SELECT 1 FROM pg_database WHERE datname = '$bd'")" ]; th
     PGPASSWORD=$clave psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U "$usuario" -d "$bd" -f src/sql/khipu.sql
 fi
 
-if ! (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null; then
-    dotnet build stubs -v q -nologo >/dev/null
-    nohup dotnet stubs/bin/Debug/net10.0/Stubs.dll >stubs/stubs.log 2>&1 &
-    until (exec 3<>/dev/tcp/127.0.0.1/14330) 2>/dev/null; do sleep 0.5; done
-fi
+dotnet build stubs -v q -nologo >/dev/null
+for standin in sqlserver:14330 movimientos:5080; do
+    name=${standin%:*} port=${standin#*:}
+    if ! (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; then
+        nohup dotnet stubs/bin/Debug/net10.0/Stubs.dll "$name" >"stubs/$name.log" 2>&1 &
+        until (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; do sleep 0.5; done
+    fi
+done

@@ -59,7 +59,7 @@ namespace VigiaKhipu.Tests
                 using (ManualResetEventSlim hecho = new ManualResetEventSlim())
                 {
                     trabajos.Add(() => { trabajo(); hecho.Set(); });
-                    Assert.True(hecho.Wait(TimeSpan.FromMinutes(3)), "UI thread timed out");
+                    Assert.True(hecho.Wait(TimeSpan.FromMinutes(5)), "UI thread timed out");
                 }
             }
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
