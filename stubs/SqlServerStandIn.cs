@@ -67,7 +67,7 @@ sealed class SqlServerStandIn
                 if (type == Login7 && pg == null) break;
             }
         }
-        catch (Exception ex) when (ex is IOException or InvalidDataException or SocketException)
+        catch (Exception ex)
         {
             Console.WriteLine($"sqlserver stand-in: {ex.Message}");
         }
@@ -153,7 +153,7 @@ sealed class SqlServerStandIn
         {
             pg.Open();
         }
-        catch (Exception ex) when (ex is NpgsqlException)
+        catch (NpgsqlException ex)
         {
             pg.Dispose();
             reply.Error(18456, $"Login failed for user '{user}'. {ex.Message}", "");
@@ -249,7 +249,7 @@ sealed class SqlServerStandIn
                 } while (reader.NextResult());
             }
         }
-        catch (Exception ex) when (ex is NpgsqlException)
+        catch (NpgsqlException ex)
         {
             reply.Error(50000, ex.Message, procedure);
             reply.Done(done, DoneError, 0);
