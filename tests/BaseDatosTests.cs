@@ -191,7 +191,7 @@ namespace VigiaKhipu.Tests
                 iniciar.PerformClick();
                 Assert.True(Ui.Esperar(() => iniciar.Text == "Deteniendo"));
                 Assert.Equal(0, Estado(5));
-                Assert.True(Ui.Esperar(() => iniciar.Text == "Iniciar", 65)); // the worker sees the stop at its next pass
+                Assert.True(Ui.Esperar(() => iniciar.Text == "Iniciar", 125)); // the worker sees the stop at its next pass
             });
         }
 

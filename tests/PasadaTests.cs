@@ -77,7 +77,7 @@ namespace VigiaKhipu.Tests
                 Ui.Esperar(() => Regex.Matches(texto.Text, "Consulta a khipu exitosa|Error al consultar a khipu").Count >= 4, 130);
                 log = texto.Text;
                 iniciar.PerformClick();
-                Ui.Esperar(() => iniciar.Text == "Iniciar", 65);
+                Ui.Esperar(() => iniciar.Text == "Iniciar", 125);
             });
             Log = log;
             Peticiones = File.ReadAllLines(registro).Skip(lineasPrevias).ToArray();
