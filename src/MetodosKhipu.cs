@@ -13,7 +13,8 @@ namespace VigiaKhipu
     /// <summary>
     /// Each method looks up the account link for the given company and account, decrypts it, and
     /// posts it with the account data to one endpoint of the movements service. Each returns the
-    /// service's answer and is called synchronously, so the caller waits for the HTTP round trip.
+    /// service's answer, or a text starting with "Error" when the call did not succeed, and is
+    /// called synchronously, so the caller waits for the HTTP round trip.
     /// </summary>
     public class MetodosKhipu
     {
@@ -61,12 +62,12 @@ namespace VigiaKhipu
             //le entregamos la respuesta en la variable resource
             IRestResponse resource = client.Execute(request);
 
-            // Task.FromResult yields a task that has already completed, so IsFaulted is false and
-            // the IsCompleted branch is the one taken. Reading resource.Content happens here,
-            // before any status check.
+            // Task.FromResult yields a task that has already completed, so IsFaulted is false. The
+            // error branch is taken when the service answered with an error status or could not be
+            // reached, and the IsCompleted branch otherwise.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -101,6 +102,18 @@ namespace VigiaKhipu
             FechaFinalDal = FechaFinalDal.AddMonths(1);
             DateTime FechaFinal = FechaFinalDal.AddDays(-1);
 
+            // Obtenemos el linkes ------
+            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+                {
+                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
+                    new SqlParameter("@Rutempresa", rutEmpresa),
+                    new SqlParameter("@Cuenta", cuenta)
+                }, CommandType.StoredProcedure);
+            // Rows[0] assumes a link row exists for this company and account. If none exists, this
+            // throws before the period's records are deleted below.
+            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
+            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
+
             // eliminamos las transacciones del mes a buscar para no duplicar registro
             DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -111,18 +124,6 @@ namespace VigiaKhipu
                     new SqlParameter("@FechaInicial", FechaInicialDal),
                     new SqlParameter("@FechaFinal", FechaFinal)
                 }, CommandType.StoredProcedure);
-
-            // Obtenemos el linkes ------
-            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
-                {
-                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
-                    new SqlParameter("@Rutempresa", rutEmpresa),
-                    new SqlParameter("@Cuenta", cuenta)
-                }, CommandType.StoredProcedure);
-            // Rows[0] assumes a link row exists for this company and account. If none exists, this
-            // throws after the period's records have already been deleted above.
-            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
-            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
 
             // Url del servicio al que enviamos la consulta
@@ -148,10 +149,10 @@ namespace VigiaKhipu
             IRestResponse resource = client.Execute(request);
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -198,7 +199,7 @@ namespace VigiaKhipu
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
                                     ""Currency"":""{currency}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
 
@@ -206,10 +207,10 @@ namespace VigiaKhipu
             IRestResponse resource = client.Execute(request);
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -254,7 +255,7 @@ namespace VigiaKhipu
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
                                     ""Currency"":""{currency}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
 
@@ -262,10 +263,10 @@ namespace VigiaKhipu
             IRestResponse resource = client.Execute(request);
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -298,6 +299,18 @@ namespace VigiaKhipu
             FechaFinalDal = FechaFinalDal.AddMonths(1);
             DateTime FechaFinal = FechaFinalDal.AddDays(-1);
 
+            // Obtenemos el linkes ------
+            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+                {
+                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
+                    new SqlParameter("@Rutempresa", rutEmpresa),
+                    new SqlParameter("@Cuenta", cuenta)
+                }, CommandType.StoredProcedure);
+            // Rows[0] requires a link row. If none exists, this throws before the deletion below
+            // runs.
+            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
+            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
+
             // eliminamos las transacciones del mes a buscar para no duplicar registro
             DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -308,18 +321,6 @@ namespace VigiaKhipu
                     new SqlParameter("@FechaInicial", FechaInicialDal),
                     new SqlParameter("@FechaFinal", FechaFinal)
                 }, CommandType.StoredProcedure);
-
-            // Obtenemos el linkes ------
-            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
-                {
-                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
-                    new SqlParameter("@Rutempresa", rutEmpresa),
-                    new SqlParameter("@Cuenta", cuenta)
-                }, CommandType.StoredProcedure);
-            // Rows[0] requires a link row. If none exists, this throws after the deletion above
-            // has already run.
-            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
-            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
             var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuSantanderBookedRangeTransactions");
@@ -345,10 +346,10 @@ namespace VigiaKhipu
             
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -392,7 +393,7 @@ namespace VigiaKhipu
             request.AddParameter("application/x-www-form-urlencoded", $@"{{
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
 
@@ -400,10 +401,10 @@ namespace VigiaKhipu
             IRestResponse resource = client.Execute(request);
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -447,7 +448,7 @@ namespace VigiaKhipu
             request.AddParameter("application/x-www-form-urlencoded", $@"{{
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
 
@@ -455,10 +456,10 @@ namespace VigiaKhipu
             IRestResponse resource = client.Execute(request);
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -502,7 +503,7 @@ namespace VigiaKhipu
             request.AddParameter("application/x-www-form-urlencoded", $@"{{
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
 
@@ -512,10 +513,10 @@ namespace VigiaKhipu
 
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -560,7 +561,7 @@ namespace VigiaKhipu
             request.AddParameter("application/x-www-form-urlencoded", $@"{{
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
 
@@ -569,10 +570,10 @@ namespace VigiaKhipu
 
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -601,6 +602,18 @@ namespace VigiaKhipu
             FechaFinalDal = FechaFinalDal.AddMonths(1);
             DateTime FechaFinal = FechaFinalDal.AddDays(-1);
 
+            // Obtenemos el linkes ------
+            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+                {
+                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
+                    new SqlParameter("@Rutempresa", rutEmpresa),
+                    new SqlParameter("@Cuenta", cuenta)
+                }, CommandType.StoredProcedure);
+            // Rows[0] requires a link row. If none exists, this throws before the deletion below
+            // runs.
+            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
+            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
+
             // eliminamos las transacciones del mes a buscar para no duplicar registro
             DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -611,18 +624,6 @@ namespace VigiaKhipu
                     new SqlParameter("@FechaInicial", FechaInicialDal),
                     new SqlParameter("@FechaFinal", FechaFinal)
                 }, CommandType.StoredProcedure);
-
-            // Obtenemos el linkes ------
-            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
-                {
-                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
-                    new SqlParameter("@Rutempresa", rutEmpresa),
-                    new SqlParameter("@Cuenta", cuenta)
-                }, CommandType.StoredProcedure);
-            // Rows[0] requires a link row. If none exists, this throws after the deletion above
-            // has already run.
-            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
-            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // Url del servicio al que enviamos la consulta
             var client = new RestClient(ConfiguracionGlobal.servicio + "KhipuScotiabankBookedRangeTransactions");
@@ -648,12 +649,12 @@ namespace VigiaKhipu
 
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
             
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -698,7 +699,7 @@ namespace VigiaKhipu
             request.AddParameter("application/x-www-form-urlencoded", $@"{{
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
            
@@ -708,10 +709,10 @@ namespace VigiaKhipu
 
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -755,7 +756,7 @@ namespace VigiaKhipu
             request.AddParameter("application/x-www-form-urlencoded", $@"{{
                                     ""AccountLink"":""{idContraseña}"",
                                     ""AccountNumber"":""{cuenta}"",
-                                    ""RutEmpresa"":""{rutEmpresa}"",
+                                    ""RutEmpresa"":""{rutEmpresa}""
                                 }}"
     , ParameterType.RequestBody);
 
@@ -764,10 +765,10 @@ namespace VigiaKhipu
 
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }
@@ -796,6 +797,18 @@ namespace VigiaKhipu
             FechaFinalDal = FechaFinalDal.AddMonths(1);
             DateTime FechaFinal = FechaFinalDal.AddDays(-1);
 
+            // Obtenemos el linkes ------
+            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+                {
+                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
+                    new SqlParameter("@Rutempresa", rutEmpresa),
+                    new SqlParameter("@Cuenta", cuenta)
+                }, CommandType.StoredProcedure);
+            // Rows[0] requires a link row. If none exists, this throws before the deletion below
+            // runs.
+            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
+            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
+
             // eliminamos las transacciones del mes a buscar para no duplicar registro
             DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -806,18 +819,6 @@ namespace VigiaKhipu
                     new SqlParameter("@FechaInicial", FechaInicialDal),
                     new SqlParameter("@FechaFinal", FechaFinal)
                 }, CommandType.StoredProcedure);
-
-            // Obtenemos el linkes ------
-            DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
-                {
-                    // (parametro en procedimiento almacenado) el parametro que se va a ingresar
-                    new SqlParameter("@Rutempresa", rutEmpresa),
-                    new SqlParameter("@Cuenta", cuenta)
-                }, CommandType.StoredProcedure);
-            // Rows[0] requires a link row. If none exists, this throws after the deletion above
-            // has already run.
-            object aContraseña = accountLinkJalvarix.Rows[0]["ACCOUNT"];
-            string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
                        
 
             // Url del servicio al que enviamos la consulta
@@ -843,10 +844,10 @@ namespace VigiaKhipu
 
 
             // The task is already completed when created, so the IsCompleted branch is the one
-            // taken.
+            // taken unless the service answered with an error status or could not be reached.
             var response = Task.FromResult(new OkObjectResult(resource.Content.ToString()));
 
-            if (response.IsFaulted)
+            if (response.IsFaulted || !resource.IsSuccessful)
             {
                 return "Error" + resource;
             }

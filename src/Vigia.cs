@@ -104,7 +104,9 @@ namespace VigiaKhipu
 
             instancia = configuracion;
 
-
+            // Clicks are ignored while the caption reads "Deteniendo", before the state is read or
+            // written. The worker sets it back to "Iniciar" when it sees the stop.
+            if (btnPrinIniciar.Text == "Deteniendo") return;
 
             // The instance text must be an integer, or Convert.ToInt32 throws. The configuration
             // combo offers only "0" to "9".
@@ -112,7 +114,7 @@ namespace VigiaKhipu
 
 
             // Null covers no row, a database error text and a non-integer value. All of these are
-            // treated like 0: the instance is marked in use (1) before any other check.
+            // treated like 0: the instance is marked in use (1) before the checks below.
             if (consultaEstadoVigia is null or 0)
             {
                 UpsertEstadoVigiaInicial(1, Convert.ToInt32(instancia));
@@ -126,11 +128,6 @@ namespace VigiaKhipu
                 MessageBox.Show("El vigia ya se encuentra en uso", "Alerta", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-
-
-            // Clicks are ignored while the caption reads "Deteniendo". The worker sets it back to
-            // "Iniciar" when it sees the stop.
-            if (btnPrinIniciar.Text == "Deteniendo") return;
 
             // The stop path cancels the token and writes state 0 only while the worker is busy. In
             // every case the caption becomes "Deteniendo".
@@ -631,7 +628,7 @@ namespace VigiaKhipu
                                         "Mensaje informativo", MessageBoxButtons.OK,
                                         MessageBoxIcon.Information, MessageBoxDefaultButton.Button1,
                                         MessageBoxOptions.DefaultDesktopOnly);
-                        dgvConfSusc.CurrentCell = dgvConfSusc.Rows[i].Cells[2]; // Coloca el foco en la celda inválida
+                        dgvConfSusc.CurrentCell = dgvConfSusc.Rows[i].Cells[3]; // Coloca el foco en la celda inválida
                         return;
                     }
 
@@ -1310,8 +1307,8 @@ namespace VigiaKhipu
 
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
-                                // An exception for one account ends only that account. Nothing is
-                                // reported for it, the cancellation checks below still run, and
+                                // An exception for one account ends only that account. It is
+                                // logged as an error, the cancellation checks below still run, and
                                 // the loop goes on to the next row.
                                 try
                                 {
@@ -1341,13 +1338,13 @@ namespace VigiaKhipu
 
                                     string rutEmpresa_Final = inputString.Replace(".", string.Empty).Replace("-", string.Empty);
 
-                                    // Dots and the dash are stripped, and the first 9 remaining
-                                    // characters are regrouped as 2.3.3-1. For example, 123456789
-                                    // becomes 12.345.678-9. With fewer than 9 characters left,
-                                    // Substring throws, and the empty catch below drops the
-                                    // account for this pass without a log line. Characters past
-                                    // the ninth are cut off.
-                                    rutEmpresaString = rutEmpresa_Final.Substring(0, 2) + "." + rutEmpresa_Final.Substring(2, 3) + "." + rutEmpresa_Final.Substring(5, 3) + "-" + rutEmpresa_Final.Substring(8, 1);
+                                    // Dots and the dash are stripped, and the remaining characters
+                                    // are regrouped from the right as x.3.3-1. For example,
+                                    // 123456789 becomes 12.345.678-9 and 12345678 becomes
+                                    // 1.234.567-8. With fewer than 7 characters left, Substring
+                                    // throws, and the catch below logs the account as an error.
+                                    int largoRut = rutEmpresa_Final.Length;
+                                    rutEmpresaString = rutEmpresa_Final.Substring(0, largoRut - 7) + "." + rutEmpresa_Final.Substring(largoRut - 7, 3) + "." + rutEmpresa_Final.Substring(largoRut - 4, 3) + "-" + rutEmpresa_Final.Substring(largoRut - 1, 1);
 
                                     rutEmpresa = rutEmpresaString;
 
@@ -1449,7 +1446,7 @@ namespace VigiaKhipu
                                 }
                                 catch
                                 {
-
+                                    _backgroundWorker.ReportProgress(3, dt.Rows[i]["RutEmpresa"]);
                                 }
 
                                 #endregion
@@ -1460,20 +1457,20 @@ namespace VigiaKhipu
                                     // Libera los recursos asociados con el Timer
                                     timer.Dispose();
                                     e.Cancel = true;
-                                    btnPrinIniciar.Text = "Iniciar";
+                                    Invoke(new MethodInvoker(() => btnPrinIniciar.Text = "Iniciar"));
                                     _backgroundWorker.ReportProgress(12);
 
-                                    break;
+                                    return;
                                 }
 
                                 if (_backgroundWorker.CancellationPending)
                                 {
                                     // Libera los recursos asociados con el Timer
                                     timer.Dispose();
-                                    e.Cancel = true; btnPrinIniciar.Text = "Iniciar";
+                                    e.Cancel = true; Invoke(new MethodInvoker(() => btnPrinIniciar.Text = "Iniciar"));
                                     _backgroundWorker.ReportProgress(12);
 
-                                    break;
+                                    return;
                                 }
                                 #endregion
 
@@ -1597,7 +1594,7 @@ namespace VigiaKhipu
 
                     // Obtiene el valor de Id
 
-                    value = (int)filaSeleccionada.Cells[0].Value;
+                    value = Convert.ToInt32(filaSeleccionada.Cells[0].Value);
 
 
                     // Elimina la fila seleccionada visualmente

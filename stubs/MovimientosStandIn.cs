@@ -1,8 +1,8 @@
 // Stand-in for the movements web service that VigiaKhipu posts account data to, which cannot be
 // reached from here. It listens on 127.0.0.1 and answers a POST to each of the thirteen endpoints
-// that MetodosKhipu calls: it reads the "name":"value" fields of the body (some bodies end in a
-// comma), answers 200 with a text containing "Ok" when every field that endpoint needs is there and
-// not empty, and 400 with an error text otherwise, and prints one line per request.
+// that MetodosKhipu calls: it reads the "name":"value" fields of the body, answers 200 with a text
+// containing "Ok" when every field that endpoint needs is there and not empty, and 400 with an
+// error text otherwise, and prints one line per request.
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;

@@ -1,4 +1,7 @@
+using System;
+using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -135,11 +138,20 @@ namespace VigiaKhipu.Tests
                 grilla.ClearSelection();
                 grilla.Rows[0].Selected = true;
 
-                var textos = Ui.Responder(DialogResult.Yes, () => grilla.GetType().GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(grilla, new object[] { new KeyEventArgs(Keys.Delete) }));
+                Action suprimir = () => grilla.GetType().GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(grilla, new object[] { new KeyEventArgs(Keys.Delete) });
+                var textos = Ui.Responder(DialogResult.Yes, suprimir);
 
                 Assert.Equal(new[] { "¿Está seguro que desea borrar la línea seleccionada?" }, textos);
                 Assert.Equal("555", Celda(vigia, 0, "dgvConfSuscCuenta"));
+                Assert.Equal("555", Bd.Escalar("SELECT string_agg(Cuenta, ',') FROM KhipuConfiguracion WHERE Instancia = 6"));
+
+                // A row typed in and not saved yet has no id; it leaves the grid only.
+                LlenarFila(vigia, 1, "12.345.678-5", "777", "NO");
+                grilla.ClearSelection();
+                grilla.Rows[1].Selected = true;
+                Ui.Responder(DialogResult.Yes, suprimir);
+                Assert.Equal(new[] { "555" }, grilla.Rows.Cast<DataGridViewRow>().Where(f => !f.IsNewRow).Select(f => f.Cells["dgvConfSuscCuenta"].Value));
                 Assert.Equal("555", Bd.Escalar("SELECT string_agg(Cuenta, ',') FROM KhipuConfiguracion WHERE Instancia = 6"));
             });
         }
@@ -172,10 +184,17 @@ namespace VigiaKhipu.Tests
         public void IniciarMarcaLaInstanciaEnUsoRechazaOtroInicioYDetenerLaLibera()
         {
             Bd.Ejecutar("DELETE FROM KhipuEstadoVigia WHERE Instancia = 5");
+            Bd.Ejecutar("DELETE FROM KhipuConfiguracion WHERE Instancia = 5");
             new Config().WriteValue("Instancias", "instancia", "5");
+            // The stop is seen while the next pass goes through an account due in it.
+            if (DateTime.Now.Second >= 50) Thread.Sleep((61 - DateTime.Now.Second) * 1000);
+            DateTime minuto = DateTime.Now.AddMinutes(1);
+            Bd.Suscripcion(5, "12.345.678-5", ((int)minuto.DayOfWeek + 6) % 7 + 1, minuto.ToString("HH:mm:00"), "801", "KhipuChilePendingCurrentTransactions");
             Ui.ConVigia(vigia =>
             {
                 Button iniciar = Ui.Campo<Button>(vigia, "btnPrinIniciar");
+                bool fueraDelHiloUi = false;
+                iniciar.TextChanged += (s, e) => fueraDelHiloUi |= iniciar.InvokeRequired;
                 iniciar.PerformClick();
                 Assert.True(Ui.Esperar(() => iniciar.Text == "Detener"));
                 Assert.Equal(1, Estado(5));
@@ -191,7 +210,13 @@ namespace VigiaKhipu.Tests
                 iniciar.PerformClick();
                 Assert.True(Ui.Esperar(() => iniciar.Text == "Deteniendo"));
                 Assert.Equal(0, Estado(5));
+                iniciar.PerformClick();
+                Ui.Esperar(() => false, 2);
+                Assert.Equal(0, Estado(5));
+                Assert.Equal("Deteniendo", iniciar.Text);
                 Assert.True(Ui.Esperar(() => iniciar.Text == "Iniciar", 125)); // the worker sees the stop at its next pass
+                Assert.True(Ui.Esperar(() => !Ui.Campo<BackgroundWorker>(vigia, "_backgroundWorker").IsBusy, 5));
+                Assert.False(fueraDelHiloUi);
             });
         }
 

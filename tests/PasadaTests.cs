@@ -11,7 +11,7 @@ using Xunit;
 namespace VigiaKhipu.Tests
 {
     /// <summary>
-    /// One minute pass of the running monitor against both stand-ins, with four subscriptions due
+    /// One minute pass of the running monitor against both stand-ins, with six subscriptions due
     /// in it; the tests of the jobs it runs read what it left.
     /// </summary>
     public class Pasada
@@ -19,7 +19,7 @@ namespace VigiaKhipu.Tests
         public const int Instancia = 2;
         public readonly string Log;
         public readonly string[] Peticiones;
-        public readonly long MovimientosDelPeriodo, MovimientosFueraDelPeriodo;
+        public readonly long MovimientosDelPeriodo, MovimientosFueraDelPeriodo, MovimientosSinEnlace;
 
         static string Cifrar(string texto)
         {
@@ -49,12 +49,14 @@ namespace VigiaKhipu.Tests
 
             Bd.Ejecutar("DELETE FROM KhipuConfiguracion WHERE Instancia = $1", Instancia);
             Bd.Ejecutar("DELETE FROM KhipuEstadoVigia WHERE Instancia = $1", Instancia);
-            Bd.Ejecutar("DELETE FROM KhipuMovimientos WHERE RutEmpresa = '123456785'");
+            Bd.Ejecutar("DELETE FROM KhipuMovimientos WHERE RutEmpresa IN ('123456785', '444444444')");
             foreach (var (rut, cuenta, metodo) in new[] {
                 ("12.345.678-5", "701", "KhipuChileBookedRangeTransactions"),
                 ("11.111.111-1", "702", "KhipuSantanderPendingCurrentBalances"),
                 ("22.222.222-2", "703", "KhipuScotiabankPendingCurrentTransactions"),
-                ("33.333.333-3", "704", "KhipuChilePendingCurrentDayBalances") })
+                ("33.333.333-3", "704", "KhipuChilePendingCurrentDayBalances"),
+                ("1.234.567-4", "705", "KhipuInternacionalPendingCurrentTransactions"),
+                ("44.444.444-4", "706", "KhipuChileBookedRangeTransactions") })
             {
                 Bd.Suscripcion(Instancia, rut, dia, minuto.ToString("HH:mm:00"), cuenta, metodo);
                 Bd.Ejecutar("DELETE FROM KhipuAccountLink WHERE RutEmpresa = $1", rut);
@@ -62,6 +64,9 @@ namespace VigiaKhipu.Tests
             }
             // Without a currency the service refuses the balances of account 704.
             Bd.Ejecutar("UPDATE KhipuConfiguracion SET Currency = '' WHERE Instancia = $1 AND Cuenta = '704'", Instancia);
+            // Account 706 has no link, and its stored movements of the period stay.
+            Bd.Ejecutar("DELETE FROM KhipuAccountLink WHERE RutEmpresa = '44.444.444-4'");
+            Bd.Ejecutar("INSERT INTO KhipuMovimientos (RutEmpresa, Cuenta, Metodo, Fecha, Monto) VALUES ('444444444', '706', 'KhipuChileBookedRangeTransactions', '2024-01-15', 300)");
             Bd.Ejecutar("INSERT INTO KhipuMovimientos (RutEmpresa, Cuenta, Metodo, Fecha, Monto) VALUES ('123456785', '701', 'KhipuChileBookedRangeTransactions', $1, 100), ('123456785', '701', 'KhipuChileBookedRangeTransactions', $2, 200)",
                 new DateTime(2024, 2, 29), new DateTime(2024, 3, 1));
             new Config().WriteValue("Instancias", "instancia", Instancia.ToString());
@@ -74,7 +79,7 @@ namespace VigiaKhipu.Tests
                 Button iniciar = Ui.Campo<Button>(vigia, "btnPrinIniciar");
                 RichTextBox texto = Ui.Campo<RichTextBox>(vigia, "rtbPrinLog");
                 iniciar.PerformClick();
-                Ui.Esperar(() => Regex.Matches(texto.Text, "Consulta a khipu exitosa|Error al consultar a khipu").Count >= 4, 130);
+                Ui.Esperar(() => Regex.Matches(texto.Text, "Consulta a khipu exitosa|Error al consultar a khipu").Count >= 6, 130);
                 log = texto.Text;
                 iniciar.PerformClick();
                 Ui.Esperar(() => iniciar.Text == "Iniciar", 125);
@@ -83,6 +88,7 @@ namespace VigiaKhipu.Tests
             Peticiones = File.ReadAllLines(registro).Skip(lineasPrevias).ToArray();
             MovimientosDelPeriodo = (long)Bd.Escalar("SELECT count(*) FROM KhipuMovimientos WHERE RutEmpresa = '123456785' AND Fecha < '2024-03-01'");
             MovimientosFueraDelPeriodo = (long)Bd.Escalar("SELECT count(*) FROM KhipuMovimientos WHERE RutEmpresa = '123456785' AND Fecha >= '2024-03-01'");
+            MovimientosSinEnlace = (long)Bd.Escalar("SELECT count(*) FROM KhipuMovimientos WHERE RutEmpresa = '444444444'");
         }
     }
 
@@ -107,7 +113,7 @@ namespace VigiaKhipu.Tests
         public void RangoReservadoBorraElPeriodoYEnviaElEnlaceDescifrado()
         {
             Assert.Contains("KhipuChileBookedRangeTransactions AccountLink=enlace-701 AccountNumber=701 Currency=CLP RutEmpresa=12.345.678-5 BookingDateStart=2024-01 BookingDateEnd=2024-02 -> 200", pasada.Peticiones);
-            Assert.Equal((0, 1), (pasada.MovimientosDelPeriodo, pasada.MovimientosFueraDelPeriodo));
+            Assert.Equal((0, 1, 1), (pasada.MovimientosDelPeriodo, pasada.MovimientosFueraDelPeriodo, pasada.MovimientosSinEnlace));
         }
 
         [Fact]
@@ -120,6 +126,7 @@ namespace VigiaKhipu.Tests
         public void TransaccionesPendientesEnviaSuPeticion()
         {
             Assert.Contains("KhipuScotiabankPendingCurrentTransactions AccountLink=enlace-703 AccountNumber=703 RutEmpresa=22.222.222-2 -> 200", pasada.Peticiones);
+            Assert.Contains("KhipuInternacionalPendingCurrentTransactions AccountLink=enlace-705 AccountNumber=705 RutEmpresa=1.234.567-4 -> 200", pasada.Peticiones);
         }
 
         [Fact]
