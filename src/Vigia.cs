@@ -386,21 +386,20 @@ namespace VigiaKhipu
                 if (dgvConfSuscDia.Items.Count == 0)
                 {
 
-                    DataGridViewComboBoxColumn dgvConfSuscTipoPago = (DataGridViewComboBoxColumn)dgvConfSusc.Columns["dgvConfSuscDia"];
                     // Items cannot be changed while DataSource is set. So DataSource is cleared,
                     // Items filled, and then Items bound back as the source.
-                    dgvConfSuscTipoPago.DataSource = null;
+                    dgvConfSuscDia.DataSource = null;
 
                     // Day numbers 1 to 7 follow the Monday = 1 numbering used by the minute pass.
-                    dgvConfSuscTipoPago.Items.Add("1");
-                    dgvConfSuscTipoPago.Items.Add("2");
-                    dgvConfSuscTipoPago.Items.Add("3");
-                    dgvConfSuscTipoPago.Items.Add("4");
-                    dgvConfSuscTipoPago.Items.Add("5");
-                    dgvConfSuscTipoPago.Items.Add("6");
-                    dgvConfSuscTipoPago.Items.Add("7");
+                    dgvConfSuscDia.Items.Add("1");
+                    dgvConfSuscDia.Items.Add("2");
+                    dgvConfSuscDia.Items.Add("3");
+                    dgvConfSuscDia.Items.Add("4");
+                    dgvConfSuscDia.Items.Add("5");
+                    dgvConfSuscDia.Items.Add("6");
+                    dgvConfSuscDia.Items.Add("7");
 
-                    dgvConfSuscTipoPago.DataSource = dgvConfSuscTipoPago.Items;
+                    dgvConfSuscDia.DataSource = dgvConfSuscDia.Items;
 
                 }
 
@@ -408,8 +407,7 @@ namespace VigiaKhipu
                 if (dgvConfSuscHora.Items.Count == 0)
                 {
 
-                    DataGridViewComboBoxColumn dgvConfSuscTipoPago = (DataGridViewComboBoxColumn)dgvConfSusc.Columns["dgvConfSuscHora"];
-                    dgvConfSuscTipoPago.DataSource = null;
+                    dgvConfSuscHora.DataSource = null;
 
                     Conexion conexion = new Conexion();
                     DataTable dt = conexion.ObtenerDataTable(
@@ -430,10 +428,10 @@ namespace VigiaKhipu
                         // Hour choices come from the Horas column of KhipuHorasSelect. A stored
                         // hour missing from this list cannot be matched by the combo and raises
                         // DataError.
-                        dgvConfSuscTipoPago.Items.Add(row["Horas"].ToString());
+                        dgvConfSuscHora.Items.Add(row["Horas"].ToString());
                     }
 
-                    dgvConfSuscTipoPago.DataSource = dgvConfSuscTipoPago.Items;
+                    dgvConfSuscHora.DataSource = dgvConfSuscHora.Items;
 
                 }
 
@@ -441,8 +439,7 @@ namespace VigiaKhipu
                 if (dgvConfSuscCmbCurrency.Items.Count == 0)
                 {
 
-                    DataGridViewComboBoxColumn dgvConfSuscTipoPago = (DataGridViewComboBoxColumn)dgvConfSusc.Columns["dgvConfSuscCmbCurrency"];
-                    dgvConfSuscTipoPago.DataSource = null;
+                    dgvConfSuscCmbCurrency.DataSource = null;
 
                     Conexion conexion = new Conexion();
                     DataTable dt = conexion.ObtenerDataTable(
@@ -457,52 +454,48 @@ namespace VigiaKhipu
                     foreach (DataRow row in dt.Rows)
                     {
 
-                        dgvConfSuscTipoPago.Items.Add(row["Currency"].ToString());
+                        dgvConfSuscCmbCurrency.Items.Add(row["Currency"].ToString());
                     }
 
-                    dgvConfSuscTipoPago.DataSource = dgvConfSuscTipoPago.Items;
+                    dgvConfSuscCmbCurrency.DataSource = dgvConfSuscCmbCurrency.Items;
 
                 }
 
                 if (dgvConfSuscOnDemant.Items.Count == 0)
                 {
-                    DataGridViewComboBoxColumn dgvConfSuscOndemant = (DataGridViewComboBoxColumn)dgvConfSusc.Columns["dgvConfSuscOnDemant"];
-                    dgvConfSuscOndemant.DataSource = null;
+                    dgvConfSuscOnDemant.DataSource = null;
 
-                    dgvConfSuscOndemant.Items.Add("SI");
-                    dgvConfSuscOndemant.Items.Add("NO");
+                    dgvConfSuscOnDemant.Items.Add("SI");
+                    dgvConfSuscOnDemant.Items.Add("NO");
                     
-                    dgvConfSuscOndemant.DataSource = dgvConfSuscOndemant.Items;
+                    dgvConfSuscOnDemant.DataSource = dgvConfSuscOnDemant.Items;
 
                 }
 
                 if (dgvConfSuscHabilitado.Items.Count == 0)
                 {
-                    DataGridViewComboBoxColumn dgvConfSuscOndemant = (DataGridViewComboBoxColumn)dgvConfSusc.Columns["dgvConfSuscHabilitado"];
-                    dgvConfSuscOndemant.DataSource = null;
+                    dgvConfSuscHabilitado.DataSource = null;
 
-                    dgvConfSuscOndemant.Items.Add("SI");
-                    dgvConfSuscOndemant.Items.Add("NO");
+                    dgvConfSuscHabilitado.Items.Add("SI");
+                    dgvConfSuscHabilitado.Items.Add("NO");
 
-                    dgvConfSuscOndemant.DataSource = dgvConfSuscOndemant.Items;
+                    dgvConfSuscHabilitado.DataSource = dgvConfSuscHabilitado.Items;
 
                 }
 
                 if (dgvConfSuscSemanal.Items.Count == 0)
                 {
-                    DataGridViewComboBoxColumn dgvMetodos = (DataGridViewComboBoxColumn)dgvConfSusc.Columns["dgvConfSuscSemanal"];
-                    dgvMetodos.DataSource = null;
-                    dgvMetodos.Items.Add("SI");
-                    dgvMetodos.Items.Add("NO");
+                    dgvConfSuscSemanal.DataSource = null;
+                    dgvConfSuscSemanal.Items.Add("SI");
+                    dgvConfSuscSemanal.Items.Add("NO");
 
-                    dgvMetodos.DataSource = dgvMetodos.Items;
+                    dgvConfSuscSemanal.DataSource = dgvConfSuscSemanal.Items;
                 }
 
                 if (dgvConfSuscMetodo.Items.Count == 0)
                 {
 
-                    DataGridViewComboBoxColumn dgvMetodos = (DataGridViewComboBoxColumn)dgvConfSusc.Columns["dgvConfSuscMetodo"];
-                    dgvMetodos.DataSource = null;
+                    dgvConfSuscMetodo.DataSource = null;
 
                     Conexion conexion = new Conexion();
                     DataTable dt = conexion.ObtenerDataTable(
@@ -522,11 +515,11 @@ namespace VigiaKhipu
 
                         // These names are compared literally with the Metodo values dispatched in
                         // BackgroundWorker_DoWork.
-                        dgvMetodos.Items.Add(row["Metodo"].ToString());
+                        dgvConfSuscMetodo.Items.Add(row["Metodo"].ToString());
 
                     }
 
-                    dgvMetodos.DataSource = dgvMetodos.Items;
+                    dgvConfSuscMetodo.DataSource = dgvConfSuscMetodo.Items;
                 }
 
                 // Cells 0 to 10 of the rows already present are opened for editing.
