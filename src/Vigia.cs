@@ -564,9 +564,9 @@ namespace VigiaKhipu
                     }
 
                     // Validación del campo Dia de la fila actual
-                    object campoEnteroValor = dgvConfSusc.Rows[i].Cells[2].Value;
+                    object campoDia = dgvConfSusc.Rows[i].Cells[2].Value;
 
-                    if (campoEnteroValor == null || !int.TryParse(campoEnteroValor.ToString(), out int booleano))
+                    if (campoDia == null || !int.TryParse(campoDia.ToString(), out _))
                     {
 
                         MessageBox.Show($"El campo Dia en la fila {i + 1} debe ser un número entero.",
@@ -578,8 +578,8 @@ namespace VigiaKhipu
                     }
 
                     // Validación del campo RutEmpresa de la fila actual
-                    object campoDropdownValor = dgvConfSusc.Rows[i].Cells["dgvConfSuscRutEmpresa"].Value;
-                    if (campoDropdownValor == null || campoDropdownValor.ToString() == "")
+                    object campoRutEmpresa = dgvConfSusc.Rows[i].Cells["dgvConfSuscRutEmpresa"].Value;
+                    if (campoRutEmpresa == null || campoRutEmpresa.ToString() == "")
                     {
                         MessageBox.Show($"El campo RutEmpresa en la fila {i + 1} debe ser distinto de vacio.",
                                         "Mensaje informativo", MessageBoxButtons.OK,
@@ -589,7 +589,7 @@ namespace VigiaKhipu
                         return;
                     }
 
-                    if (!Rut.ValidaRut(campoDropdownValor.ToString()))
+                    if (!Rut.ValidaRut(campoRutEmpresa.ToString()))
                     {
                         MessageBox.Show($"El campo RutEmpresa en la fila {i + 1} el rut debe ser valido.",
                                         "Mensaje informativo", MessageBoxButtons.OK,
@@ -626,8 +626,8 @@ namespace VigiaKhipu
                     }
 
                     // Validación del campo OnDemant de la fila actual
-                    object campoBooleanoValor = dgvConfSusc.Rows[i].Cells["dgvConfSuscOnDemant"].Value;
-                    if (campoBooleanoValor == null || (campoBooleanoValor.ToString() != "SI" && campoBooleanoValor.ToString() != "NO"))
+                    object campoOnDemant = dgvConfSusc.Rows[i].Cells["dgvConfSuscOnDemant"].Value;
+                    if (campoOnDemant == null || (campoOnDemant.ToString() != "SI" && campoOnDemant.ToString() != "NO"))
                     {
 
                         MessageBox.Show($"El campo OnDemant en la fila {i + 1} debe ser 'SI' o 'NO'.",
@@ -720,7 +720,7 @@ namespace VigiaKhipu
 
                     // SI and NO become "1" and "0". The checks above guarantee the value is one of
                     // the two.
-                    string campoBooleano = campoBooleanoValor.ToString() == "SI" ? "1" : "0";
+                    string campoOnDemantValue = campoOnDemant.ToString() == "SI" ? "1" : "0";
                     string campoHabilitadoValue = campoHabilitado.ToString() == "SI" ? "1" : "0";
                     string campoSemanalValue = campoSemanal.ToString() == "SI" ? "1" : "0";
                     // TimeSpan's default format is hh:mm:ss, so 9 hours is sent as "09:00:00"
@@ -758,7 +758,7 @@ namespace VigiaKhipu
                                 Dia = j,
                                 Hora = Convert.ToString(valueTime),
                                 Semanal = Convert.ToInt32(campoSemanalValue),
-                                OnDemant = Convert.ToInt32(campoBooleano),
+                                OnDemant = Convert.ToInt32(campoOnDemantValue),
                                 Habilitado = Convert.ToInt32(campoHabilitadoValue),
                                 Currency = Convert.ToString(campoCurrency),
                                 FechaInicial = dgvConfSusc.Rows[i].Cells["dgvConfSuscFecIni"].Value.ToString(),
@@ -801,10 +801,10 @@ namespace VigiaKhipu
                         {
                             Id = dgvConfSusc.Rows[i].Cells[0].Value != null ? Convert.ToInt32(dgvConfSusc.Rows[i].Cells[0].Value) : 0,
                             RutEmpresa = dgvConfSusc.Rows[i].Cells[1].Value.ToString(),
-                            Dia = Convert.ToInt32(campoEnteroValor),
+                            Dia = Convert.ToInt32(campoDia),
                             Hora = Convert.ToString(valueTime),
                             Semanal = Convert.ToInt32(campoSemanalValue),
-                            OnDemant = Convert.ToInt32(campoBooleano),
+                            OnDemant = Convert.ToInt32(campoOnDemantValue),
                             Habilitado = Convert.ToInt32(campoHabilitadoValue),
                             Currency = Convert.ToString(campoCurrency),
                             FechaInicial = dgvConfSusc.Rows[i].Cells["dgvConfSuscFecIni"].Value.ToString(),
