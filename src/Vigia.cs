@@ -44,15 +44,10 @@ namespace VigiaKhipu
         //Configuracion inicial
         private string configuracion = null;
 
-        DataGridViewCell lastEditingControl = null;
-
-        private object dgvConfSuscriptores;
-
 
         public Vigia()
         {
             InitializeComponent();
-            _random = new Random(); // Inicializa el generador de números aleatorios
             // WorkerReportsProgress must be true, or every ReportProgress call throws
             // InvalidOperationException.
             _backgroundWorker = new BackgroundWorker
@@ -217,7 +212,7 @@ namespace VigiaKhipu
                 Direction = ParameterDirection.Output
             };
 
-            DataTable dt = conexion.ObtenerDataTable("sp_KhipuActualizarEstadoVigia", Config.ConfiguracionGlobal.contraseña,
+            conexion.ObtenerDataTable("sp_KhipuActualizarEstadoVigia", Config.ConfiguracionGlobal.contraseña,
                 Config.ConfiguracionGlobal.instancia,
                 Config.ConfiguracionGlobal.bd,
                 Config.ConfiguracionGlobal.usuario, new List<SqlParameter>
@@ -255,7 +250,7 @@ namespace VigiaKhipu
                 Direction = ParameterDirection.Output
             };
 
-            DataTable dt = conexion.ObtenerDataTable("sp_KhipuEstadoVigiaUpsert", Config.ConfiguracionGlobal.contraseña,
+            conexion.ObtenerDataTable("sp_KhipuEstadoVigiaUpsert", Config.ConfiguracionGlobal.contraseña,
                 Config.ConfiguracionGlobal.instancia,
                 Config.ConfiguracionGlobal.bd,
                 Config.ConfiguracionGlobal.usuario, new List<SqlParameter>
@@ -305,7 +300,6 @@ namespace VigiaKhipu
         {
             bool estado = false;
 
-            string cadenareporte = string.Empty;
             //seteando control de ui en inicio
             if (TipoAcceso == EnumEstado.Normal)
             {
@@ -735,7 +729,7 @@ namespace VigiaKhipu
                     if (campoSemanalValue == "1")
                     {
                         //borra la configuracion de la cuenta y metodo para luego insertar los 7 dias
-                        DataTable dtdelete = conexion.ObtenerDataTable("sp_DeleteKhipuConfiguration",
+                        conexion.ObtenerDataTable("sp_DeleteKhipuConfiguration",
                     Config.ConfiguracionGlobal.contraseña,
                     Config.ConfiguracionGlobal.instancia,
                     Config.ConfiguracionGlobal.bd,
@@ -756,7 +750,7 @@ namespace VigiaKhipu
                                 Id = dgvConfSusc.Rows[i].Cells[0].Value != null ? Convert.ToInt32(dgvConfSusc.Rows[i].Cells[0].Value) : 0,
                                 RutEmpresa = dgvConfSusc.Rows[i].Cells[1].Value.ToString(),
                                 Dia = j,
-                                Hora = Convert.ToString(valueTime),
+                                Hora = valueTime,
                                 Semanal = Convert.ToInt32(campoSemanalValue),
                                 OnDemant = Convert.ToInt32(campoOnDemantValue),
                                 Habilitado = Convert.ToInt32(campoHabilitadoValue),
@@ -769,7 +763,7 @@ namespace VigiaKhipu
 
                             // Semanal is not sent. It is rebuilt from row counts whenever the grid
                             // loads.
-                            DataTable dt = conexion.ObtenerDataTable("sp_KhipuConfiguracionUpsert",
+                            conexion.ObtenerDataTable("sp_KhipuConfiguracionUpsert",
                         Config.ConfiguracionGlobal.contraseña,
                         Config.ConfiguracionGlobal.instancia,
                         Config.ConfiguracionGlobal.bd,
@@ -802,7 +796,7 @@ namespace VigiaKhipu
                             Id = dgvConfSusc.Rows[i].Cells[0].Value != null ? Convert.ToInt32(dgvConfSusc.Rows[i].Cells[0].Value) : 0,
                             RutEmpresa = dgvConfSusc.Rows[i].Cells[1].Value.ToString(),
                             Dia = Convert.ToInt32(campoDia),
-                            Hora = Convert.ToString(valueTime),
+                            Hora = valueTime,
                             Semanal = Convert.ToInt32(campoSemanalValue),
                             OnDemant = Convert.ToInt32(campoOnDemantValue),
                             Habilitado = Convert.ToInt32(campoHabilitadoValue),
@@ -844,8 +838,7 @@ namespace VigiaKhipu
                             {
                                 if (_backgroundWorker != null && _backgroundWorker.IsBusy)
                                 {
-                                    int progressPercentage = 14;
-                                    _backgroundWorker.ReportProgress(progressPercentage);
+                                    _backgroundWorker.ReportProgress(14);
                                 }
                                 else
                                 {
@@ -859,8 +852,7 @@ namespace VigiaKhipu
                             {
                                 if (_backgroundWorker != null && _backgroundWorker.IsBusy)
                                 {
-                                    int progressPercentage = 13;
-                                    _backgroundWorker.ReportProgress(progressPercentage);
+                                    _backgroundWorker.ReportProgress(13);
                                 }
                                 else
                                 {
@@ -886,8 +878,7 @@ namespace VigiaKhipu
                     {
                         rtbPrinLog.AppendText("\n");
                         config.WriteValue("Instancias", "instancia", cmbConfInstancias.Text);
-                        int progressPercentage = 15;
-                        _backgroundWorker.ReportProgress(progressPercentage);
+                        _backgroundWorker.ReportProgress(15);
                     }
                     else
                     {
@@ -933,8 +924,6 @@ namespace VigiaKhipu
 
             dgvConfSusc.Rows.Clear(); // Limpia las filas antes de cargar los datos existentes
 
-            // Inicializa el asignador de números después (si es necesario hacerlo aquí)
-            Dictionary<string, int> numeroRegistroPorRut = new Dictionary<string, int>();
 
 
 
@@ -1027,8 +1016,6 @@ namespace VigiaKhipu
 
             dgvConfSusc.Rows.Clear(); // Limpia las filas antes de cargar los datos existentes
 
-            // Inicializa el asignador de números después (si es necesario hacerlo aquí)
-            Dictionary<string, int> numeroRegistroPorRut = new Dictionary<string, int>();
 
 
 
@@ -1104,9 +1091,8 @@ namespace VigiaKhipu
             if (_backgroundWorker != null && _backgroundWorker.IsBusy)
             {
 
-                int idMsg = 0;
+                int idMsg = e.ProgressPercentage;
                 string stringMsg = "";
-                idMsg = e.ProgressPercentage;
                 string userState = e.UserState as string;
 
                 // Codes 13 to 15 come from saving on the configuration tab and 16 from deleting a
@@ -1142,8 +1128,6 @@ namespace VigiaKhipu
                 // Past 500 lines the whole log is emptied, not just the oldest lines.
                 if (rtbPrinLog.Lines.Length > 500)
                 {
-                    int LinesToDelete;
-                    LinesToDelete = rtbPrinLog.Lines.Length - 500;
                     rtbPrinLog.Text = "";
 
                 }
@@ -1177,8 +1161,6 @@ namespace VigiaKhipu
             // has run.
             _cancellationTokenSource = new CancellationTokenSource();
             var cancellationToken = _cancellationTokenSource.Token;
-            //obteniendo la fecha del dia
-            DateTime dtFirstQuery = DateTime.Now;
 
 
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
@@ -1266,11 +1248,9 @@ namespace VigiaKhipu
                         _backgroundWorker.ReportProgress(9);
 
                         DateTime horaActual = DateTime.Now;
-                        DateTime cincoMinutosDespues = horaActual.AddMinutes(5);
 
                         // The time is sent as 24-hour text, so 2 pm goes out as "14:00:00".
                         string horaActualFormatted = horaActual.ToString("HH:mm:ss");
-                        string cincoMinutosDespuesFormatted = cincoMinutosDespues.ToString("HH:mm:ss");
 
 
                         // Returns the accounts due now for this weekday and instance. Each row
@@ -1283,7 +1263,7 @@ namespace VigiaKhipu
                         Config.ConfiguracionGlobal.usuario
                         , new List<SqlParameter>{
                         new SqlParameter("@HoraInicial",  horaActualFormatted),
-                        new SqlParameter("@Dia",  Convert.ToInt32(dayOfWeek)),
+                        new SqlParameter("@Dia",  dayOfWeek),
                         new SqlParameter("@Instancia",  Convert.ToInt32(instancia))
                         },
                         CommandType.StoredProcedure
@@ -1354,7 +1334,7 @@ namespace VigiaKhipu
                                     }
                                     else if (Convert.ToString(metodo) == "KhipuChileBookedRangeTransactions")
                                     {
-                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsChile(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(currency),Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), Convert.ToString("KhipuChileBookedRangeTransactions"));
+                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsChile(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(currency),Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), "KhipuChileBookedRangeTransactions");
 
 
                                     }
@@ -1372,7 +1352,7 @@ namespace VigiaKhipu
                                     }
                                     else if (Convert.ToString(metodo) == "KhipuSantanderBookedRangeTransactions")
                                     {
-                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsSantander(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), Convert.ToString("KhipuChileBookedRangeTransactions"));
+                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsSantander(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), "KhipuChileBookedRangeTransactions");
 
 
                                     }
@@ -1390,7 +1370,7 @@ namespace VigiaKhipu
                                     }
                                     else if (Convert.ToString(metodo) == "KhipuScotiabankBookedRangeTransactions")
                                     {
-                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsScotiabank(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), Convert.ToString("KhipuChileBookedRangeTransactions"));
+                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsScotiabank(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), "KhipuChileBookedRangeTransactions");
 
 
                                     }
@@ -1408,7 +1388,7 @@ namespace VigiaKhipu
                                     }
                                     else if (Convert.ToString(metodo) == "KhipuInternacionalBookedRangeTransactions")
                                     {
-                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsInternacional(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), Convert.ToString("KhipuChileBookedRangeTransactions"));
+                                        respuestarestservice = metodosKhipu.ObtenerBookedRangeTransactionsInternacional(Convert.ToString(rutEmpresa), Convert.ToString(cuenta), Convert.ToString(fechaInicio), Convert.ToString(fechaTermino), "KhipuChileBookedRangeTransactions");
 
 
                                     }
@@ -1631,7 +1611,7 @@ namespace VigiaKhipu
             {
                 e.Handled = true; // Evita que el evento se propague y active comportamientos predeterminados
                                   // Llama a la función para eliminar la fila y obtener los valores eliminados
-                Dictionary<string, object> filaEliminada = EliminarFilaSeleccionada(dgvConfSusc);
+                EliminarFilaSeleccionada(dgvConfSusc);
             }
         }
         #endregion
@@ -1736,7 +1716,6 @@ namespace VigiaKhipu
         #endregion
         #region "Variables del BackGroundWorker"
         private readonly BackgroundWorker _backgroundWorker;
-        private readonly Random _random;
         private System.Threading.CancellationTokenSource _cancellationTokenSource;
 
         #endregion
