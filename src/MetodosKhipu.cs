@@ -88,7 +88,7 @@ namespace VigiaKhipu
             // Strips dots and dashes from the company RUT, for example "76.123.456-7" becomes
             // "761234567". Only the deletion procedure gets this form; the link lookup and the
             // request body still use rutEmpresa as received.
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
+            string rut = rutEmpresa.Replace(".", string.Empty).Replace("-", string.Empty);
 
             // Parsing with "yyyy-MM" gives the first day of the month at midnight, so "2024-01"
             // becomes 2024-01-01. Any other format, such as "2024-01-15", makes ParseExact throw
@@ -115,7 +115,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // eliminamos las transacciones del mes a buscar para no duplicar registro
-            DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+            conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
                     // (parametro en procedimiento almacenado) el parametro que se va a ingresar
                     new SqlParameter("@Rutempresa", rut),
@@ -170,10 +170,6 @@ namespace VigiaKhipu
 
         public string ObtenerKhipuChilePendingCurrentDayBalances(string rutEmpresa, string cuenta, string currency)
         {
-            // The RUT without dots or dashes is computed here, but the lookup and the body use
-            // rutEmpresa as received.
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-
             // Obtenemos el linkes ------
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -228,8 +224,6 @@ namespace VigiaKhipu
 
         public string ObtenerPendingCurrentTrasactionChile(string rutEmpresa, string cuenta, string currency)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-
             // Obtenemos el linkes ------
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -287,7 +281,7 @@ namespace VigiaKhipu
 
         public string ObtenerBookedRangeTransactionsSantander(string rutEmpresa, string cuenta, string bookingDateStart, string bookingDateEnd, string metodo)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
+            string rut = rutEmpresa.Replace(".", string.Empty).Replace("-", string.Empty);
 
             // With "yyyy-MM", the start becomes the first day of that month, for example "2023-11"
             // becomes 2023-11-01.
@@ -312,7 +306,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // eliminamos las transacciones del mes a buscar para no duplicar registro
-            DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+            conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
                     // (parametro en procedimiento almacenado) el parametro que se va a ingresar
                     new SqlParameter("@Rutempresa", rut),
@@ -367,8 +361,6 @@ namespace VigiaKhipu
 
         public string ObtenerKhipuPendingCurrentBalancesSantander(string rutEmpresa, string cuenta)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-
             // Obtenemos el linkes ------
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -422,8 +414,6 @@ namespace VigiaKhipu
 
         public string ObtenerPendingCurrentTrasactionSantander(string rutEmpresa, string cuenta)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-
             // Obtenemos el linkes ------
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -476,8 +466,6 @@ namespace VigiaKhipu
         // Metodo para Obtener Saldos Pendientes del dia actual Khipu Scotiabank
         public string ObtenerKhipuPendingCurrentBalancesScotiabank(string rutEmpresa, string cuenta)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-
 
             // Obtenemos el linkes ------
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
@@ -534,8 +522,6 @@ namespace VigiaKhipu
 
         public string ObtenerPendingCurrentTrasactionScotiabank(string rutEmpresa, string cuenta)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-
 
             // Obtenemos el linkes ------
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
@@ -591,7 +577,7 @@ namespace VigiaKhipu
 
         public string ObtenerBookedRangeTransactionsScotiabank(string rutEmpresa, string cuenta, string bookingDateStart, string bookingDateEnd, string metodo)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
+            string rut = rutEmpresa.Replace(".", string.Empty).Replace("-", string.Empty);
 
             // With "yyyy-MM", the start becomes the first day of that month at midnight.
             DateTime FechaInicialDal = DateTime.ParseExact(bookingDateStart, "yyyy-MM", CultureInfo.InvariantCulture);
@@ -615,7 +601,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // eliminamos las transacciones del mes a buscar para no duplicar registro
-            DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+            conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
                     // (parametro en procedimiento almacenado) el parametro que se va a ingresar
                     new SqlParameter("@Rutempresa", rut),
@@ -672,8 +658,6 @@ namespace VigiaKhipu
 
         public string ObtenerKhipuPendingCurrentBalancesInternacional(string rutEmpresa, string cuenta)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-                       
 
             // Obtenemos el linkes ------
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
@@ -730,8 +714,6 @@ namespace VigiaKhipu
 
         public string ObtenerPendingCurrentTrasactionInternacional(string rutEmpresa, string cuenta)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
-            
             //desencripta El ID=Account
             DataTable accountLinkJalvarix = conexion.ObtenerDataTable("sp_khipuAccountLinkSelect", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
@@ -785,7 +767,7 @@ namespace VigiaKhipu
         // Metodo para descargar los movimientos de khipu Internacional
         public string ObtenerBookedRangeTransactionsInternacional(string rutEmpresa, string cuenta, string bookingDateStart, string bookingDateEnd, string metodo)
         {
-            string rut = rutEmpresa.ToString().Replace(".", string.Empty).Replace("-", string.Empty);
+            string rut = rutEmpresa.Replace(".", string.Empty).Replace("-", string.Empty);
 
             //asigna fechas
             DateTime FechaInicialDal = DateTime.ParseExact(bookingDateStart, "yyyy-MM", CultureInfo.InvariantCulture);
@@ -810,7 +792,7 @@ namespace VigiaKhipu
             string idContraseña = Encripter.Decrypt(Convert.ToString(aContraseña));
 
             // eliminamos las transacciones del mes a buscar para no duplicar registro
-            DataTable eliminar = conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
+            conexion.ObtenerDataTable("sp_KhipuEliminarRegistros", ConfiguracionGlobal.contraseña, ConfiguracionGlobal.instancia, ConfiguracionGlobal.bd, ConfiguracionGlobal.usuario, new List<SqlParameter>
                 {
                     // (parametro en procedimiento almacenado) el parametro que se va a ingresar
                     new SqlParameter("@Rutempresa", rut),
