@@ -1300,7 +1300,7 @@ namespace VigiaKhipu
                                     object metodo = dr["Metodo"];
 
 
-                                    #region "Consultando los saldos en Banco de Chile"
+                                    #region "Consultando a khipu segun el metodo"
 
                                     //llenando la respuesta del servicio rest
                                     string respuestarestservice = "";
